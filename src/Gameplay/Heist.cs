@@ -1,5 +1,6 @@
 /*
- * Marks the interaction point where a player carrying a full set of masks can start the heist.
+ * Marks the interaction point where a player carrying a full set of masks can start the heist;
+ * entering its trigger arms the interact key and leaving it disarms the key.
  * Starting it disables the player's controls and raises a static event carrying this heist's data.
  */
 using System;
@@ -23,6 +24,16 @@ namespace MaskGame.Gameplay
             DeregisterHeist();
             Player.Instance.ToggleControlls(false);
             OnHeistStarted?.Invoke(HeistData);
+        }
+
+        private void OnTriggerEnter(Collider other)
+        {
+            RegisterHeist();
+        }
+
+        private void OnTriggerExit(Collider other)
+        {
+            DeregisterHeist();
         }
 
         public void RegisterHeist()
