@@ -100,15 +100,17 @@ namespace UnityEngine
                 component._awoken = true;
                 Call(component, "Awake");
             }
-            if ((component as Behaviour)?.enabled != false && component.gameObject.activeInHierarchy) Call(component, "OnEnable");
+            if (IsEnabled(component) && component.gameObject.activeInHierarchy) Call(component, "OnEnable");
         }
+
+        private static bool IsEnabled(Component component) => (component as Behaviour)?.enabled != false;
 
         internal static void Activate(GameObject gameObject, bool active)
         {
             foreach (var component in gameObject._components.ToArray())
             {
                 if (active) Wake(component);
-                else if (component._awoken && (component as Behaviour)?.enabled != false) Call(component, "OnDisable");
+                else if (component._awoken && IsEnabled(component)) Call(component, "OnDisable");
             }
             foreach (var child in gameObject.transform._children.ToArray())
             {
@@ -132,7 +134,7 @@ namespace UnityEngine
             }
             else if (obj is Component component)
             {
-                if (component._awoken && (component as Behaviour)?.enabled != false && component.gameObject.activeInHierarchy) Call(component, "OnDisable");
+                if (component._awoken && IsEnabled(component) && component.gameObject.activeInHierarchy) Call(component, "OnDisable");
                 if (component._awoken) Call(component, "OnDestroy");
                 component._destroyed = true;
                 component.gameObject._components.Remove(component);
