@@ -48,7 +48,6 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var root in Objects.Where(o => o.transform.parent is null).ToArray()) Remove(root);
-            Objects.Clear();
             _destroyQueue.Clear();
             _fixedTimeLeft = 0;
             Physics._contacts.Clear();
