@@ -67,8 +67,8 @@ namespace MaskGame.Controls
 
             if (moveInput == Vector2.zero)
             {
-                // This also zeroes vertical velocity while grounded with no input.
-                _rigidbody.linearVelocity = Vector3.zero;
+                // Only vertical velocity is kept, so a jump still within ground-ray reach carries on.
+                _rigidbody.linearVelocity = _rigidbody.linearVelocity.y * Vector3.up;
             }
             else
             {
@@ -77,8 +77,9 @@ namespace MaskGame.Controls
                 _rigidbody.MoveRotation(Quaternion.LookRotation(new Vector3(moveInput.x, 0, moveInput.y)));
 
                 // Speed is scaled by the fixed timestep. For example, a timestep of 0.02 and
-                // _walkSpeed of 1 give 0.02 units per second along forward.
-                _rigidbody.linearVelocity = Time.fixedDeltaTime * (_inputReader.IsSprinting ? _sprintSpeed : _walkSpeed) * transform.forward;
+                // _walkSpeed of 1 give 0.02 units per second along forward. Vertical velocity is kept.
+                _rigidbody.linearVelocity = Time.fixedDeltaTime * (_inputReader.IsSprinting ? _sprintSpeed : _walkSpeed) * transform.forward
+                    + _rigidbody.linearVelocity.y * Vector3.up;
             }
         }
 

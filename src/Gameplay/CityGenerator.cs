@@ -150,7 +150,8 @@ namespace MaskGame.Gameplay
                 int row, col;
                 int attempts = 0;
                 // Draws origin cells until one passes IsValidLocationForLargeBuilding or the
-                // attempt counter reaches the maximum; reaching the maximum skips this building.
+                // attempt counter reaches the maximum; if the last drawn origin fails, this building
+                // is skipped.
                 do
                 {
                     row = Random.Range(0, _buildingRows);
@@ -158,7 +159,7 @@ namespace MaskGame.Gameplay
                     attempts++;
                 }
                 while (attempts < _maxLargeBuildingSpawnAttempts && !IsValidLocationForLargeBuilding(row, col, buildingPrefab));
-                if (attempts >= _maxLargeBuildingSpawnAttempts) continue;
+                if (!IsValidLocationForLargeBuilding(row, col, buildingPrefab)) continue;
 
                 Building building = Instantiate(buildingPrefab);
                 building.transform.position = GetWorldPositionFromGrid(row, col);

@@ -59,7 +59,7 @@ namespace MaskGame.Gameplay
         {
             Debug.Log("Start new game");
             ScoreManager.ResetScore();
-            _currentRound = 1;
+            _currentRound = 0;
             // Pre-divides so that the first StartRound's multiplication lands exactly on the
             // initial limit: 90 / 0.9 = 100, then 100 × 0.9 = 90 for the first round, 81 for the
             // next and 72.9 after that.

@@ -28,19 +28,19 @@ namespace MaskGame.Gameplay
 
         private void OnTriggerEnter(Collider other)
         {
-            RegisterHeist();
+            if (other.GetComponentInParent<Player>() != null) RegisterHeist();
         }
 
         private void OnTriggerExit(Collider other)
         {
-            DeregisterHeist();
+            if (other.GetComponentInParent<Player>() != null) DeregisterHeist();
         }
 
         public void RegisterHeist()
         {
-            // Interaction is armed only while the inventory is full. _registered lets
-            // DeregisterHeist skip the unsubscribe when nothing was added.
-            if (Player.Instance.Inventory.IsFull())
+            // Interaction is armed only while the inventory is full, and only once. _registered
+            // lets DeregisterHeist skip the unsubscribe when nothing was added.
+            if (!_registered && Player.Instance.Inventory.IsFull())
             {
                 PlayerInputsReader.Instance.OnPlayerInteract += StartHeist;
                 _registered = true;

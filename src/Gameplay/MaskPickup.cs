@@ -48,12 +48,13 @@ namespace MaskGame.Gameplay
 
         private void OnTriggerEnter(Collider other)
         {
+            if (other.GetComponentInParent<Player>() == null) return;
             var inventory = Player.Instance.Inventory;
             if (inventory.IsFull())
             {
                 // Swapping is offered only with a full inventory, so with a capacity of three
                 // every slot index 0-2 is occupied and SwapMask returns a real mask.
-                RegisterMaskSwapInteractions();
+                if (!_maskSwapRegistered) RegisterMaskSwapInteractions();
                 _maskStatsUI.gameObject.SetActive(true);
             }
             else
@@ -67,7 +68,7 @@ namespace MaskGame.Gameplay
         {
             // Leaving the trigger disarms the keys, so swaps happen only while the player is
             // inside it.
-            if (_maskSwapRegistered)
+            if (_maskSwapRegistered && other.GetComponentInParent<Player>() != null)
             {
                 DeregisterMaskSwapInteractions();
                 _maskStatsUI.gameObject.SetActive(false);

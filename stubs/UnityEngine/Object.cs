@@ -115,6 +115,9 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
+
+        public T GetComponentInParent<T>() =>
+            GetComponent<T>() != null || transform.parent is null ? GetComponent<T>() : transform.parent.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component

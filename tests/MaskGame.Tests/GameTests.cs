@@ -80,6 +80,11 @@ namespace MaskGame.Tests
             Assert.All(buildings, b => Assert.True(b == null));
             Assert.All(pickups, p => Assert.True(p == null));
             Assert.True(heist == null);
+
+            Set(Scene.City, "_maxLargeBuildingSpawnAttempts", 1);
+            Scene.City.GenerateCity();
+            Scene.Frame();
+            Assert.Contains(Find<Building>(), b => b.BuildingData.BuildingDimensions.x > 1);
         }
 
         [Fact]
@@ -105,6 +110,9 @@ namespace MaskGame.Tests
             Play();
             var pickup = Find<MaskPickup>()[0];
             var mask = pickup.Mask;
+            Crate(pickup.transform.position);
+            Scene.Frame();
+            Assert.Null(Scene.Player.Inventory.GetMask(0));
             MoveTo(pickup.transform.position);
             Assert.Same(mask, Scene.Player.Inventory.GetMask(0));
             Assert.True(pickup == null);
@@ -119,6 +127,7 @@ namespace MaskGame.Tests
             var offered = pickups[3].Mask;
             var held = Scene.Player.Inventory.GetMask(0);
             MoveTo(pickups[3].transform.position);
+            Reappear();
             Assert.Equal($"Stats: {offered.MaskName} | Weight: {offered.Weight} | Conspicuousness: {offered.Conspicuousness} | Durability: {offered.Durability}", Scene.Screen());
 
             Press("1");
@@ -154,7 +163,9 @@ namespace MaskGame.Tests
             var pickups = Find<MaskPickup>();
             var heistPoint = Find<Heist>()[0].transform.position;
             HeistData started = null;
-            Action<HeistData> onHeistStarted = data => started = data;
+            int starts = 0;
+            float timeLeft = 0;
+            Action<HeistData> onHeistStarted = data => (started, starts) = (data, starts + 1);
             Heist.OnHeistStarted += onHeistStarted;
             string sounds;
             try
@@ -171,7 +182,14 @@ namespace MaskGame.Tests
                 Press("e");
                 Assert.Null(started);
 
+                Crate(heistPoint);
+                Scene.Frame();
+                Press("e");
+                Assert.Null(started);
+
                 MoveTo(heistPoint);
+                Reappear();
+                timeLeft = GameTimer.Instance.GetTimeLeft();
                 sounds = Output(() =>
                 {
                     Press("e");
@@ -183,12 +201,17 @@ namespace MaskGame.Tests
                 Heist.OnHeistStarted -= onHeistStarted;
             }
             Assert.Same(CityGenerator.Instance.GetHeistData(), started);
+            Assert.Equal(1, starts);
             Assert.True(ScoreManager.GetScore() > 0);
             Assert.False(GameTimer.Instance.IsTimerActive());
             Assert.Equal(0, GameTimer.Instance.GetTimeLeft());
             Assert.DoesNotContain("Theme", sounds);
             Assert.False(ControlsOn);
             Assert.Equal($"Heist done: click next | Round points: {ScoreManager.GetLastPointsAdded():0} | Score: {ScoreManager.GetScore():0}", Scene.Screen());
+            // The first round's points carry no round factor.
+            float points = ScoreManager.GetLastPointsAdded();
+            ScoreManager.AddScore(timeLeft, Scene.Player.Inventory, started, 1);
+            Assert.Equal(points, ScoreManager.GetLastPointsAdded());
         }
 
         [Fact]

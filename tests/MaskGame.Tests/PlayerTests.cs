@@ -60,11 +60,14 @@ namespace MaskGame.Tests
             Play();
             var body = Scene.Player.GetComponent<Rigidbody>();
             int leaps = 0;
-            Scene.Player.GetComponent<PlayerMovementController>().OnLeap += () => leaps++;
+            var movement = Scene.Player.GetComponent<PlayerMovementController>();
+            movement.OnLeap += () => leaps++;
+            // A jump this weak is still within the ground ray after its first step.
+            Set(movement, "_jumpImpulse", 3f);
             float ground = Position.y;
             Press("space");
             Scene.Wait(0.1f);
-            Assert.True(Position.y > ground + 0.3f);
+            Assert.True(Position.y > ground + 0.2f);
 
             Stick(1, 0);
             Press("space");

@@ -4,6 +4,7 @@
  */
 using System;
 using System.IO;
+using System.Reflection;
 using MaskGame.Example;
 using MaskGame.Gameplay;
 using UnityEngine;
@@ -33,6 +34,35 @@ namespace MaskGame.Tests
         {
             var d = a - b;
             return MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+        }
+
+        /// <summary>
+        /// Sets a serialized field, as the scene's inspector would.
+        /// </summary>
+        protected static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        /// <summary>
+        /// A body that is not the player, resting there.
+        /// </summary>
+        protected static void Crate(Vector3 point)
+        {
+            var crate = new GameObject("Crate");
+            crate.transform.position = point;
+            crate.AddComponent<BoxCollider>();
+            crate.AddComponent<Rigidbody>().useGravity = false;
+        }
+
+        /// <summary>
+        /// The player leaves the scene for a frame and comes back where it stood, which sends its
+        /// triggers a second enter with no exit between.
+        /// </summary>
+        protected void Reappear()
+        {
+            Scene.Player.gameObject.SetActive(false);
+            Scene.Frame();
+            Scene.Player.gameObject.SetActive(true);
+            Scene.Frame();
         }
 
         protected void Play()
