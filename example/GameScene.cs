@@ -215,7 +215,7 @@ namespace MaskGame.Example
         /// <summary>
         /// Sets serialized fields by name; a property's name stands for its backing field.
         /// </summary>
-        private static T Set<T>(T target, params object[] namesAndValues)
+        public static T Set<T>(T target, params object[] namesAndValues)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (int i = 0; i < namesAndValues.Length; i += 2)

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using MaskGame.Controls;
 using MaskGame.Core;
+using MaskGame.Example;
 using MaskGame.Gameplay;
 using UnityEngine;
 using Xunit;
@@ -81,7 +82,7 @@ namespace MaskGame.Tests
             Assert.All(pickups, p => Assert.True(p == null));
             Assert.True(heist == null);
 
-            Set(Scene.City, "_maxLargeBuildingSpawnAttempts", 1);
+            GameScene.Set(Scene.City, "_maxLargeBuildingSpawnAttempts", 1);
             Scene.City.GenerateCity();
             Scene.Frame();
             Assert.Contains(Find<Building>(), b => b.BuildingData.BuildingDimensions.x > 1);

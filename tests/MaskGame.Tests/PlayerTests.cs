@@ -2,6 +2,7 @@
  * The player's input, movement, animation and sounds through the example's scene.
  */
 using MaskGame.Controls;
+using MaskGame.Example;
 using MaskGame.Gameplay;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -63,7 +64,7 @@ namespace MaskGame.Tests
             var movement = Scene.Player.GetComponent<PlayerMovementController>();
             movement.OnLeap += () => leaps++;
             // A jump this weak is still within the ground ray after its first step.
-            Set(movement, "_jumpImpulse", 3f);
+            GameScene.Set(movement, "_jumpImpulse", 3f);
             float ground = Position.y;
             Press("space");
             Scene.Wait(0.1f);

@@ -4,7 +4,6 @@
  */
 using System;
 using System.IO;
-using System.Reflection;
 using MaskGame.Example;
 using MaskGame.Gameplay;
 using UnityEngine;
@@ -35,12 +34,6 @@ namespace MaskGame.Tests
             var d = a - b;
             return MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
         }
-
-        /// <summary>
-        /// Sets a serialized field, as the scene's inspector would.
-        /// </summary>
-        protected static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
         /// <summary>
         /// A body that is not the player, resting there.
