@@ -116,8 +116,11 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public T GetComponentInParent<T>() =>
-            GetComponent<T>() != null || transform.parent is null ? GetComponent<T>() : transform.parent.GetComponentInParent<T>();
+        public T GetComponentInParent<T>()
+        {
+            T own = GetComponent<T>();
+            return own != null || transform.parent is null ? own : transform.parent.GetComponentInParent<T>();
+        }
     }
 
     public class Behaviour : Component
